@@ -1,5 +1,8 @@
 using CryptoGame.Maui.Models;
 
+// App.xaml's merged Resources/Styles/Colors.xaml is the compiled dictionary in __XamlGeneratedCode__.
+[assembly: Microsoft.Maui.Controls.Xaml.XamlResourceId("CryptoGame.Maui.Resources.Styles.Colors.xaml", "Resources/Styles/Colors.xaml", typeof(__XamlGeneratedCode__.__TypeDC31F661AA12721D))]
+
 namespace CryptoGame.Maui;
 
 public partial class App : Application

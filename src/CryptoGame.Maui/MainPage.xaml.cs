@@ -20,6 +20,7 @@ public partial class MainPage : ContentPage
     private string _minerId;
     private decimal _balance;
     private const string BalanceKeyPrefix = "balance_";
+    private const string ServerUrlKey = "server_url";
     private const string OllamaUrlKey = "ollama_url";
     private const string OllamaModelKey = "ollama_model";
     private const string ResetStatusKey = "last_reset_at";
@@ -108,7 +109,7 @@ public partial class MainPage : ContentPage
         InitializeComponent();
         BindingContext = this;
 
-        _serverUrl = "http://203.0.113.10:5041";
+        _serverUrl = Preferences.Get(ServerUrlKey, "http://203.0.113.10:5041");
         _minerId = Microsoft.Maui.Devices.DeviceInfo.Name ?? System.Environment.MachineName;
         _api = new ApiClient(_serverUrl);
         BlocksView.ItemsSource = _blocks;

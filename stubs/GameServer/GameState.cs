@@ -20,8 +20,14 @@ public sealed class GameState
     private WhitepaperResponse? _manifest;
     private int _manifestHeight = -1;
 
-    public int Difficulty => 5;
+    /// <summary>Leading zeros a block's hash needs: 5 unless started with --difficulty N.</summary>
+    public int Difficulty { get; }
     public long ResetAtUnixMs { get; private set; } = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+
+    public GameState(IConfiguration configuration)
+    {
+        Difficulty = configuration.GetValue("difficulty", 5);
+    }
 
     public long Reset()
     {

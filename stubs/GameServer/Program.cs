@@ -3,7 +3,7 @@
 // SignalR hub at /hub. It checks mined blocks with the app's own Hashing. A restart is a factory
 // reset; so is the line "reset" typed into its console.
 //
-// Start: dotnet run --project stubs/GameServer   (http://127.0.0.1:5041; --urls to change it)
+// Start: dotnet run --project stubs/GameServer   (http://127.0.0.1:5041; --urls and --difficulty change it)
 using CryptoGame.Maui.Models;
 using GameServer;
 using Microsoft.AspNetCore.SignalR;

@@ -13,7 +13,7 @@ using Microsoft.Maui.Storage;
 namespace MauiHost;
 
 /// <summary>The one UI thread: runs posted work in order, with its own SynchronizationContext.</summary>
-sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherProvider
+public sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherProvider
 {
     private readonly BlockingCollection<Action> _queue = new();
     private Thread? _thread;
@@ -59,7 +59,18 @@ sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherProvider
 
     public override SynchronizationContext CreateCopy() => this;
 
-    public bool Dispatch(Action action) => _queue.TryAdd(action);
+    public bool Dispatch(Action action)
+    {
+        try
+        {
+            return _queue.TryAdd(action);
+        }
+        catch (InvalidOperationException)
+        {
+            // The loop has quit: late timer ticks and callbacks are dropped.
+            return false;
+        }
+    }
 
     public bool DispatchDelayed(TimeSpan delay, Action action)
     {

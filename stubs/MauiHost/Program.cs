@@ -7,12 +7,7 @@
 // KEY=VALUE pairs go into Preferences before the app starts, e.g. server_url=http://127.0.0.1:5041.
 // Commands: show | type <n|Name> <text> | click <n|Name> | pick <n|Name> <index>
 //           slide <n|Name> <value> | leave <n|Name> | size <w> <h> | wait <seconds> | quit
-using CryptoGame.Maui;
 using MauiHost;
-using Microsoft.Maui.Animations;
-using Microsoft.Maui.Handlers;
-using Microsoft.Maui.Hosting;
-using Microsoft.Maui.Storage;
 
 var appData = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "NexusSea");
 var settings = new List<(string Key, string Value)>();
@@ -28,32 +23,8 @@ for (var i = 0; i < args.Length; i++)
     }
 }
 
-appData = Directory.CreateDirectory(appData).FullName;
 var loop = new MainLoop();
-Essentials.Install(appData, loop);
-foreach (var (key, value) in settings)
-{
-    Preferences.Set(key, value);
-}
-
-Screen? screen = null;
-loop.Dispatch(() =>
-{
-    var mauiApp = MauiProgram.CreateMauiApp();
-    var context = new MauiContext(mauiApp.Services);
-    typeof(MauiContext).GetMethod("AddSpecific", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!
-        .MakeGenericMethod(typeof(IAnimationManager))
-        .Invoke(context, [new AnimationManager(new LoopTicker(loop))]);
-    var application = mauiApp.Services.GetRequiredService<IApplication>();
-    var window = (Window)application.CreateWindow(new ActivationState(context));
-    var handler = new WindowHandlerStandIn();
-    handler.SetMauiContext(context);
-    window.Handler = handler;
-    ((IWindow)window).Created();
-    ((IWindow)window).Activated();
-    screen = new Screen(window);
-    screen.Refresh();
-});
+var startup = HostedApp.Start(loop, appData, settings);
 
 var reader = new Thread(() =>
 {
@@ -83,7 +54,7 @@ var reader = new Thread(() =>
         {
             try
             {
-                screen?.Run(line);
+                startup.Result.Run(line);
             }
             catch (Exception ex)
             {
@@ -101,9 +72,3 @@ var reader = new Thread(() =>
 }) { IsBackground = true };
 reader.Start();
 loop.Run();
-
-/// <summary>The window's platform part: no native window, only the MauiContext it carries.</summary>
-sealed class WindowHandlerStandIn() : ElementHandler<IElement, object>(new PropertyMapper<IElement>())
-{
-    protected override object CreatePlatformElement() => new();
-}

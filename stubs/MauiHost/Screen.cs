@@ -6,13 +6,15 @@ using System.Text;
 
 namespace MauiHost;
 
-sealed class Screen(Window window)
+public sealed class Screen(Window window)
 {
     private readonly Dictionary<CollectionView, Dictionary<object, View>> _realized = new();
     private List<VisualElement> _numbered = new();
     private Page? _shownPage;
 
-    private Page TopPage
+    public Window Window => window;
+
+    public Page TopPage
     {
         get
         {
@@ -36,6 +38,30 @@ sealed class Screen(Window window)
 
         ((IView)page).Measure(window.Width, window.Height);
         ((IView)page).Arrange(new Rect(0, 0, window.Width, window.Height));
+        LayOut(page);
+    }
+
+    /// <summary>
+    /// What a platform's layout pass does below the page: each visible layout measures and arranges
+    /// its children in the frame it was given. Views have no native size here.
+    /// </summary>
+    private static void LayOut(Element element)
+    {
+        if (element is VisualElement { IsVisible: false })
+        {
+            return;
+        }
+
+        if (element is ICrossPlatformLayout layout and VisualElement { Width: > 0, Height: > 0 } visual)
+        {
+            layout.CrossPlatformMeasure(visual.Width, visual.Height);
+            layout.CrossPlatformArrange(new Rect(0, 0, visual.Width, visual.Height));
+        }
+
+        foreach (var child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>())
+        {
+            LayOut(child);
+        }
     }
 
     public void Run(string line)
@@ -117,9 +143,12 @@ sealed class Screen(Window window)
     /// <summary>A number from the last screen shown, an x:Name, or a button's text.</summary>
     private VisualElement? Find(string key)
     {
-        if (_numbered.Count == 0)
+        var shown = _numbered;
+        Show();
+        var current = _numbered;
+        if (shown.Count > 0)
         {
-            Show();
+            _numbered = shown;
         }
 
         if (int.TryParse(key, out var number))
@@ -128,10 +157,10 @@ sealed class Screen(Window window)
         }
 
         return TopPage.FindByName(key) as VisualElement
-            ?? _numbered.OfType<Button>().FirstOrDefault(b => string.Equals(b.Text, key, StringComparison.OrdinalIgnoreCase));
+            ?? current.OfType<Button>().FirstOrDefault(b => string.Equals(b.Text, key, StringComparison.OrdinalIgnoreCase));
     }
 
-    private string Show()
+    public string Show()
     {
         _numbered = new();
         var text = new StringBuilder();
@@ -207,8 +236,7 @@ sealed class Screen(Window window)
         var pad = new string(' ', depth * 2);
         var items = (view.ItemsSource as IEnumerable)?.Cast<object>().ToList() ?? new();
         var selectable = view.SelectionMode != SelectionMode.None ? Number(view) : "";
-        var layout = view.ItemsLayout is GridItemsLayout grid ? $", grid span {grid.Span}" : "";
-        text.AppendLine($"{pad}{selectable}list {NameOf(view)}({items.Count} items{layout})");
+        var header = text.Length;
         if (!_realized.TryGetValue(view, out var cache))
         {
             _realized[view] = cache = new(ReferenceEqualityComparer.Instance);
@@ -236,5 +264,9 @@ sealed class Screen(Window window)
             text.AppendLine($"{pad}  {i}.");
             Write(itemView, depth + 2, text);
         }
+
+        var tile = cache.Values.FirstOrDefault(item => item.WidthRequest > 0) is { } sized ? $", tiles {sized.WidthRequest}x{sized.HeightRequest}" : "";
+        var layout = view.ItemsLayout is GridItemsLayout grid ? $", grid span {grid.Span}{tile}" : "";
+        text.Insert(header, $"{pad}{selectable}list {NameOf(view)}({items.Count} items{layout})" + Environment.NewLine);
     }
 }

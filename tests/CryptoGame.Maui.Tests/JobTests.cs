@@ -21,6 +21,11 @@ public class JobTests(AppFixture app)
         Assert.Equal(("NexusSea", 1370d, 700d, 1370d, AppTheme.Dark, "NexusSea"), window);
         await app.Until(page => page.ServerStatusIcon == "🟢" && Label(page, "HubValueLabel") == "Connected"
             && Label(page, "ServerValueLabel") == app.ServerUrl);
+        // Appearing started the glow animations.
+        var glow = await Read(page => page.FindByName<BoxView>("GlowOne").Opacity);
+        await Task.Delay(300);
+        Assert.NotEqual(glow, await Read(page => page.FindByName<BoxView>("GlowOne").Opacity));
+        Assert.InRange(glow, 0.18, 0.35);
     }
 
     [Fact]

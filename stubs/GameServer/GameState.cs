@@ -257,7 +257,7 @@ public sealed class GameState
             var error = listing == null ? "Listing not found."
                 : !listing.IsAuction ? "Only auctions take bids."
                 : listing.OwnerUserName == user ? "You cannot bid on your own listing."
-                : request.Amount < listing.Price || request.Amount <= listing.CurrentBid ? "The bid must be above the top bid and at least the price."
+                : request.Amount <= listing.CurrentBid ? "The bid must be above the top bid."
                 : request.Amount > _users[user].Balance ? "Balance too low for this bid."
                 : null;
             if (error != null)

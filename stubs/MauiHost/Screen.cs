@@ -143,21 +143,31 @@ public sealed class Screen(Window window)
     /// <summary>A number from the last screen shown, an x:Name, or a button's text.</summary>
     private VisualElement? Find(string key)
     {
+        if (int.TryParse(key, out var number))
+        {
+            if (_numbered.Count == 0)
+            {
+                Show();
+            }
+
+            return number >= 1 && number <= _numbered.Count ? _numbered[number - 1] : null;
+        }
+
+        if (TopPage.FindByName(key) is VisualElement named)
+        {
+            return named;
+        }
+
+        // A button's text is looked up on the screen as it is now; the numbers last shown stay.
         var shown = _numbered;
         Show();
-        var current = _numbered;
+        var button = _numbered.OfType<Button>().FirstOrDefault(b => string.Equals(b.Text, key, StringComparison.OrdinalIgnoreCase));
         if (shown.Count > 0)
         {
             _numbered = shown;
         }
 
-        if (int.TryParse(key, out var number))
-        {
-            return number >= 1 && number <= _numbered.Count ? _numbered[number - 1] : null;
-        }
-
-        return TopPage.FindByName(key) as VisualElement
-            ?? current.OfType<Button>().FirstOrDefault(b => string.Equals(b.Text, key, StringComparison.OrdinalIgnoreCase));
+        return button;
     }
 
     public string Show()

@@ -2265,7 +2265,14 @@ public partial class MainPage : ContentPage
             {
                 return true;
             }
+        }
+        catch (JsonException)
+        {
+            // Not bare JSON: look for the object inside the text below.
+        }
 
+        try
+        {
             var extracted = ExtractJsonBlock(response);
             if (!string.IsNullOrWhiteSpace(extracted))
             {

@@ -6,8 +6,7 @@ using Microsoft.Maui.Storage;
 namespace CryptoGame.Maui.Tests;
 
 /// <summary>The rules under the jobs: the style word counts, the style store, and the two clients.</summary>
-[Collection("app")]
-public class ServiceTests(AppFixture app)
+public class ServiceTests(OllamaStandIn ollama) : AppTest(ollama)
 {
     [Fact]
     public void StyleProfileCountsCaptionDescriptionAndSummaryWordsMostFrequentFirst()
@@ -40,7 +39,7 @@ public class ServiceTests(AppFixture app)
         store.Save("player1", older);
         Assert.Equal(["a"], store.LoadLibrary("Player 1").Select(profile => profile.Id));
 
-        var folder = await app.OnLoop(() => FileSystem.AppDataDirectory);
+        var folder = await OnLoop(() => FileSystem.AppDataDirectory);
         var legacy = "legacy" + Guid.NewGuid().ToString("N")[..6];
         File.WriteAllText(Path.Combine(folder, $"style_{legacy}.json"), JsonSerializer.Serialize(new LocalStyleProfile { Summary = "old one" }));
         var read = Assert.Single(store.LoadLibrary(legacy));
@@ -56,7 +55,7 @@ public class ServiceTests(AppFixture app)
     public async Task OllamaClientReturnsTheAnswerOrNullOnEveryFailure()
     {
         var client = new OllamaClient();
-        client.SetBaseUrl(app.OllamaUrl.Replace("http://", "") + "/");
+        client.SetBaseUrl(OllamaUrl.Replace("http://", "") + "/");
         client.SetModel("  ");
         Assert.Equal("deepseek-r1:8b", client.Model);
 
@@ -65,7 +64,7 @@ public class ServiceTests(AppFixture app)
         Assert.Equal("tidal", style.RootElement.GetProperty("tags")[0].GetString());
 
         Assert.Null(await client.GenerateAsync("   "));
-        client.SetBaseUrl(app.ServerUrl);
+        client.SetBaseUrl(ServerUrl);
         Assert.Null(await client.GenerateAsync("no such route"));
         client.SetBaseUrl("http://127.0.0.1:9");
         Assert.Null(await client.GenerateAsync("nobody listens"));
@@ -74,7 +73,7 @@ public class ServiceTests(AppFixture app)
     [Fact]
     public async Task ApiClientSendsTheTokenAndGivesErrorsAsTextMissingAsNullAndDownAsException()
     {
-        var api = new ApiClient(app.ServerUrl + "/");
+        var api = new ApiClient(ServerUrl + "/");
         var (_, unsignedSuccess, unsignedBody) = await api.GetBalanceAsync();
         Assert.False(unsignedSuccess);
         Assert.Contains("\"error\"", unsignedBody);

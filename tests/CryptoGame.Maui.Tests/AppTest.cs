@@ -2,45 +2,67 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using CryptoGame.Maui;
+using CryptoGame.Maui.Services;
 using MauiHost;
+using Microsoft.Maui.Storage;
 
 namespace CryptoGame.Maui.Tests;
 
 [CollectionDefinition("app")]
-public sealed class AppCollection : ICollectionFixture<AppFixture>;
+public sealed class AppCollection : ICollectionFixture<OllamaStandIn>;
+
+/// <summary>The Ollama stand-in, which keeps no state, shared by the tests that boot the app.</summary>
+public sealed class OllamaStandIn : IAsyncLifetime
+{
+    private Process? _process;
+
+    public string Url { get; private set; } = "";
+
+    public async Task InitializeAsync() => (_process, Url) = await AppTest.StartStub("Ollama");
+
+    public Task DisposeAsync()
+    {
+        _process?.Kill(true);
+        return Task.CompletedTask;
+    }
+}
 
 /// <summary>
-/// The app as the host stand-in starts it, pointed at the game server and Ollama stand-ins, which
-/// run as processes on free ports. MAUI's state is process-wide, so all tests share this one app.
+/// Each test boots the app as the host stand-in does, with its own app-data folder, pointed at its
+/// own game server stand-in (a process on a free port) and the shared Ollama stand-in. MAUI's
+/// statics are process-wide, so the tests of the "app" collection run one at a time.
 /// </summary>
-public sealed class AppFixture : IAsyncLifetime
+[Collection("app")]
+public abstract class AppTest(OllamaStandIn ollama) : IAsyncLifetime
 {
     private readonly MainLoop _loop = new();
-    private Process? _ollama;
 
     public Process Server { get; private set; } = null!;
     public string ServerUrl { get; private set; } = "";
-    public string OllamaUrl { get; private set; } = "";
+    public string OllamaUrl => ollama.Url;
     public string AppData { get; } = Path.Combine(Path.GetTempPath(), "nexussea-tests-" + Guid.NewGuid().ToString("N"));
     public Screen Screen { get; private set; } = null!;
     public MainPage Page { get; private set; } = null!;
 
+    /// <summary>Further start settings, put into Preferences before the app starts.</summary>
+    protected virtual IEnumerable<(string Key, string Value)> Settings => [];
+
     public async Task InitializeAsync()
     {
         (Server, ServerUrl) = await StartStub("GameServer", "--difficulty", "3");
-        (_ollama, OllamaUrl) = await StartStub("Ollama");
         new Thread(_loop.Run) { IsBackground = true }.Start();
-        Screen = await HostedApp.Start(_loop, AppData, [("server_url", ServerUrl), ("ollama_url", OllamaUrl)]);
+        Screen = await HostedApp.Start(_loop, AppData, [("server_url", ServerUrl), ("ollama_url", OllamaUrl), .. Settings]);
         Page = await OnLoop(() => (MainPage)Screen.TopPage);
-        // A first start takes the server's reset time as new: it clears and marks the app restarted.
-        await Until(page => page.FindByName<Label>("HubValueLabel").Text == "Connected" && page.ResetStatusText == "Restarted");
+        // Started once the hub is connected and the server's reset time is taken in.
+        var (resetAt, _, _) = await new ApiClient(ServerUrl).GetSystemStatusAsync();
+        await Until(page => page.FindByName<Label>("HubValueLabel").Text == "Connected" && Preferences.Get("last_reset_at", 0L) == resetAt);
     }
 
     public Task DisposeAsync()
     {
         Server.Kill(true);
-        _ollama?.Kill(true);
         _loop.Quit();
+        Directory.Delete(AppData, true);
         return Task.CompletedTask;
     }
 
@@ -104,11 +126,10 @@ public sealed class AppFixture : IAsyncLifetime
         await Until(page => page.ShowMain && page.LocalActivity.Any(line => line.Contains("as " + name)));
     }
 
-    /// <summary>Sets the chain up unless it already is.</summary>
-    public async Task EnsureChain()
+    public async Task Setup()
     {
         await Command("/setup test data | test goal");
-        await Until(page => page.LocalActivity.Any(line => line is "Setup created." or "Setup failed."));
+        await UntilConsole("Setup created.");
     }
 
     public async Task Mine(string data)
@@ -120,9 +141,9 @@ public sealed class AppFixture : IAsyncLifetime
     /// <summary>Factory-resets the game server from its console, and waits for the app to sign out.</summary>
     public async Task ResetServer()
     {
-        var before = await OnLoop(() => Microsoft.Maui.Storage.Preferences.Get("last_reset_at", 0L));
+        var before = Preferences.Get("last_reset_at", 0L);
         await Server.StandardInput.WriteLineAsync("reset");
-        await Until(page => Microsoft.Maui.Storage.Preferences.Get("last_reset_at", 0L) > before && page.ShowAuth);
+        await Until(page => Preferences.Get("last_reset_at", 0L) > before && page.ShowAuth);
     }
 
     /// <summary>The number that the screen gives the nth element whose line holds the text.</summary>
@@ -133,12 +154,18 @@ public sealed class AppFixture : IAsyncLifetime
         return int.Parse(line[(line.IndexOf('[') + 1)..line.IndexOf(']')]);
     }
 
-    private static async Task<(Process, string)> StartStub(string name, params string[] arguments)
+    public static string FreeUrl()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
         listener.Stop();
+        return url;
+    }
+
+    public static async Task<(Process, string)> StartStub(string name, params string[] arguments)
+    {
+        var url = FreeUrl();
         // tests/CryptoGame.Maui.Tests/bin/<configuration>/net10.0 -> the repository's root.
         var root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../.."));
         var configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent!.Name;

@@ -2,7 +2,6 @@ using System.Net;
 using System.Text.Json;
 using CryptoGame.Maui.Models;
 using CryptoGame.Maui.Services;
-using Microsoft.Maui.Storage;
 
 namespace CryptoGame.Maui.Tests;
 

@@ -76,7 +76,7 @@ public class JobTests(OllamaStandIn ollama) : AppTest(ollama)
     }
 
     [Fact]
-    public async Task MiningNeedsASetupThenAddsTheBlockAndItsReward()
+    public async Task MiningAfterSetupAddsTheBlockAndItsReward()
     {
         var name = await SignUp();
         await Setup();

@@ -36,6 +36,7 @@ public partial class MainPage : ContentPage
     private DateTimeOffset? _resetStatusUntil;
     private bool _resetStatusTimerActive;
     private bool _isAuthenticated;
+    private int _activeListingsRefresh;
     private static readonly Color ActiveNavColor = Color.FromArgb("#F2CB05");
     private static readonly Color InactiveNavColor = Colors.White;
 
@@ -743,7 +744,7 @@ public partial class MainPage : ContentPage
         if (!trimmed.StartsWith("http://", StringComparison.OrdinalIgnoreCase)
             && !trimmed.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
         {
-            trimmed = "http://" + trimmed;
+            trimmed = "https://" + trimmed;
         }
 
         return trimmed.TrimEnd('/');
@@ -1514,9 +1515,15 @@ public partial class MainPage : ContentPage
 
     private async Task RefreshActiveListingsAsync()
     {
+        var refresh = ++_activeListingsRefresh;
         try
         {
             var listings = await _api.GetListingsAsync();
+            if (refresh != _activeListingsRefresh)
+            {
+                return;
+            }
+
             ActiveListings.Clear();
             if (listings == null || listings.Count == 0)
             {
@@ -1550,6 +1557,11 @@ public partial class MainPage : ContentPage
                         : !string.IsNullOrWhiteSpace(blockItem.NftCaption)
                             ? blockItem.NftCaption
                             : blockItem.UserData;
+                }
+
+                if (refresh != _activeListingsRefresh)
+                {
+                    return;
                 }
 
                 ActiveListings.Add(listing);

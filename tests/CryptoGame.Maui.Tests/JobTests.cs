@@ -73,6 +73,11 @@ public class JobTests(OllamaStandIn ollama) : AppTest(ollama)
         await Until(page => page.GlobalActivity.Count == 0);
         await Do("type LocalCommandEntry /clear", "click LocalCommandEntry");
         await Until(page => page.LocalActivity.Count == 0);
+
+        // An address typed without a scheme is reached over HTTPS, not plain HTTP.
+        var address = ServerUrl.Replace("http://", "");
+        await Command("/server " + address);
+        await UntilConsole("Server set to https://" + address);
     }
 
     [Fact]

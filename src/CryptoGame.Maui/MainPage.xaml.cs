@@ -1103,7 +1103,7 @@ public partial class MainPage : ContentPage
         UpdateViewState();
     }
 
-    private bool _glowAnimating = false;
+    private bool _glowAnimating;
     private BlockItem? _selectedListingBlock;
     private int _styleWeightTotal;
 
@@ -2024,7 +2024,7 @@ public partial class MainPage : ContentPage
             return string.Empty;
         }
 
-        var builder = new System.Text.StringBuilder();
+        var builder = new StringBuilder();
         builder.AppendLine("LocalStyleBlend:");
         foreach (var item in items)
         {

@@ -41,7 +41,7 @@ public sealed class StyleProfileService
             .OrderByDescending(pair => pair.Value)
             .ThenBy(pair => pair.Key)
             .Take(maxTerms)
-            .Select(pair => pair.Key ?? "");
+            .Select(pair => pair.Key);
         return string.Join(", ", keys);
     }
 
